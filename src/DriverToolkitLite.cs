@@ -125,6 +125,7 @@ namespace DriverToolkitLite
             // Every header gets this fixed 185 by 38 size, because OwnerDrawFixed hands each tab
             // to OnDrawItem.
             ItemSize = new Size(185, 38);
+            SizeMode = TabSizeMode.Fixed;
             DoubleBuffered = true;
         }
 
@@ -227,7 +228,7 @@ namespace DriverToolkitLite
             { "Component", new Dictionary<string, string>{{"de","Komponente"},{"nl","Onderdeel"},{"pl","Składnik"}} },
             { "Status", new Dictionary<string, string>{{"de","Status"},{"nl","Status"},{"pl","Stan"}} },
             { "Working properly", new Dictionary<string, string>{{"de","Funktioniert ordnungsgemäß"},{"nl","Werkt naar behoren"},{"pl","Działa poprawnie"}} },
-            { "Needs driver (code ", new Dictionary<string, string>{{"de","Benötigt Treiber (Code "},{"nl","Stuurprogramma vereist (code "},{"pl","Wymaga sterownika (kod "}} },
+            { "Needs driver (code", new Dictionary<string, string>{{"de","Benötigt Treiber (Code "},{"nl","Stuurprogramma vereist (code "},{"pl","Wymaga sterownika (kod "}} },
             { "(Unknown device)", new Dictionary<string, string>{{"de","(Unbekanntes Gerät)"},{"nl","(Onbekend apparaat)"},{"pl","(Nieznane urządzenie)"}} },
             { "   •   need attention: ", new Dictionary<string, string>{{"de","   •   Aufmerksamkeit nötig: "},{"nl","   •   aandacht nodig: "},{"pl","   •   wymagające uwagi: "}} },
             { "   •   driver database: up to date", new Dictionary<string, string>{{"de","   •   Treiberdatenbank: aktuell"},{"nl","   •   driverdatabase: actueel"},{"pl","   •   baza sterowników: aktualna"}} },
