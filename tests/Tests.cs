@@ -25,11 +25,12 @@ namespace DriverToolkitLite.Tests
         readonly string _cur = L10N.Cur;
         readonly object _saved = Registry.GetValue(Key, "Lang", null);
 
-        public void Dispose()
+        public void Dispose() { L10N.Cur = _cur; Save(_saved); }
+
+        public static void Save(object lang)
         {
-            L10N.Cur = _cur;
             using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"Software\DriverToolkitLite"))
-                if (_saved == null) k.DeleteValue("Lang", false); else k.SetValue("Lang", _saved);
+                if (lang == null) k.DeleteValue("Lang", false); else k.SetValue("Lang", lang);
         }
     }
 
@@ -69,8 +70,7 @@ namespace DriverToolkitLite.Tests
             CultureInfo ui = Thread.CurrentThread.CurrentUICulture;
             try
             {
-                using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"Software\DriverToolkitLite"))
-                    if (saved == null) k.DeleteValue("Lang", false); else k.SetValue("Lang", saved);
+                LangState.Save(saved);
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
                 return (string)typeof(L10N).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
