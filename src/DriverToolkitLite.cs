@@ -61,6 +61,12 @@ namespace DriverToolkitLite
             EnabledChanged += (s, e) => { Invalidate(); };
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) _timer.Dispose();
+            base.Dispose(disposing);
+        }
+
         public void StartSpin() { _busySpin = true; }
         /// <summary>
         /// Invalidate redraws the resting arc at its last angle. StartSpin needs no Invalidate,
@@ -143,9 +149,10 @@ namespace DriverToolkitLite
                 g.FillRectangle(accent, r.X + 14, r.Bottom - 4, r.Width - 28, 3);
             // TextRenderer centres the caption in the whole tab rectangle; only its colour depends
             // on selection.
-            TextRenderer.DrawText(g, TabPages[e.Index].Text,
-                new Font("Segoe UI Semibold", 10.5f), r, selected ? Color.Gainsboro : Color.FromArgb(128, 136, 150),
-                TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            using (Font f = new Font("Segoe UI Semibold", 10.5f))
+                TextRenderer.DrawText(g, TabPages[e.Index].Text,
+                    f, r, selected ? Color.Gainsboro : Color.FromArgb(128, 136, 150),
+                    TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }
     }
 
