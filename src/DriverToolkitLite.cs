@@ -256,11 +256,11 @@ namespace DriverToolkitLite
             Dictionary<string, string> map;
             string tr;
             if (Terms.TryGetValue(en.Trim(), out map) && map.TryGetValue(Cur, out tr)) return tr;
-            string stripped; string suffix; bool cut = Cur == "de" || Cur == "nl";
+            string stripped;
             // A second lookup strips trailing colons and spaces, then appends ": ". So "Status:"
             // finds "Status" and yields "Stan: " in Polish.
             if (Terms.TryGetValue(en.Trim().TrimEnd(':', ' '), out map) && map.TryGetValue(Cur, out stripped))
-            { suffix = cut ? ": " : ": "; return stripped + suffix; }
+                return stripped + ": ";
             return en;
         }
 
