@@ -284,16 +284,16 @@ namespace DriverToolkitLite
         public static string[] Pick(params string[] ruPipeEn)
         {
             int n = ruPipeEn.Length;
-            string[] outPipe = new string[n];
+            string[] picked = new string[n];
             for (int i = 0; i < n; i++)
             {
                 // Each entry is split on '|'. Part 0 is used for Russian and part 1 for every
                 // other language, so "Да|Yes" gives "Yes" in German too. Output order matches
                 // input order.
-                string[] tri = ruPipeEn[i].Split('|');
-                outPipe[i] = (Cur == "ru") ? tri[0] : tri[1];
+                string[] parts = ruPipeEn[i].Split('|');
+                picked[i] = (Cur == "ru") ? parts[0] : parts[1];
             }
-            return outPipe;
+            return picked;
         }
     }
 }
