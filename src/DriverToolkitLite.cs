@@ -99,24 +99,21 @@ namespace DriverToolkitLite
             using (Pen rp = new Pen(ring, 1.5f)) g.DrawEllipse(rp, cx - radius, cy - radius, radius * 2f, radius * 2f);
 
             float sweep = 250f;
-            using (GraphicsPath gp = new GraphicsPath())
-            {
-                RectangleF arc = new RectangleF(cx - radius + 5f, cy - radius + 5f, (radius - 5f) * 2f, (radius - 5f) * 2f);
-                using (Pen ap = new Pen(Color.FromArgb(46, 204, 113), 2.6f) { StartCap = LineCap.Round, EndCap = LineCap.Round })
-                    g.DrawArc(ap, arc, _angle, sweep);
-                // a0 is the arc's end angle in radians. (px, py) is the end point, and (nx, ny) is
-                // the unit tangent pointing in the direction of increasing angle, which is
-                // clockwise on screen because y grows downward.
-                double a0 = ((_angle + sweep) * Math.PI) / 180.0;
-                float px = cx + (radius - 5f) * (float)Math.Cos(a0), py = cy + (radius - 5f) * (float)Math.Sin(a0);
-                float nx = -(float)Math.Sin(a0), ny = (float)Math.Cos(a0);
-                // The arrow tip o lies 5.5 px ahead along the tangent. c1 and c2 lie 3.5 px behind
-                // the end point, pushed 4 px outward and 2 px inward along the radius.
-                PointF o = new PointF(px + 5.5f * nx, py + 5.5f * ny);
-                PointF c1 = new PointF(px - 3.5f * nx + 4.0f * (float)Math.Cos(a0), py - 3.5f * ny + 4.0f * (float)Math.Sin(a0));
-                PointF c2 = new PointF(px - 3.5f * nx - 2.0f * (float)Math.Cos(a0), py - 3.5f * ny - 2.0f * (float)Math.Sin(a0));
-                using (SolidBrush cb = new SolidBrush(Color.FromArgb(46, 204, 113))) g.FillPolygon(cb, new PointF[] { o, c1, c2 });
-            }
+            RectangleF arc = new RectangleF(cx - radius + 5f, cy - radius + 5f, (radius - 5f) * 2f, (radius - 5f) * 2f);
+            using (Pen ap = new Pen(Color.FromArgb(46, 204, 113), 2.6f) { StartCap = LineCap.Round, EndCap = LineCap.Round })
+                g.DrawArc(ap, arc, _angle, sweep);
+            // a0 is the arc's end angle in radians. (px, py) is the end point, and (nx, ny) is
+            // the unit tangent pointing in the direction of increasing angle, which is
+            // clockwise on screen because y grows downward.
+            double a0 = ((_angle + sweep) * Math.PI) / 180.0;
+            float px = cx + (radius - 5f) * (float)Math.Cos(a0), py = cy + (radius - 5f) * (float)Math.Sin(a0);
+            float nx = -(float)Math.Sin(a0), ny = (float)Math.Cos(a0);
+            // The arrow tip lies 5.5 px ahead along the tangent. c1 and c2 lie 3.5 px behind
+            // the end point, pushed 4 px outward and 2 px inward along the radius.
+            PointF tip = new PointF(px + 5.5f * nx, py + 5.5f * ny);
+            PointF c1 = new PointF(px - 3.5f * nx + 4.0f * (float)Math.Cos(a0), py - 3.5f * ny + 4.0f * (float)Math.Sin(a0));
+            PointF c2 = new PointF(px - 3.5f * nx - 2.0f * (float)Math.Cos(a0), py - 3.5f * ny - 2.0f * (float)Math.Sin(a0));
+            using (SolidBrush cb = new SolidBrush(Color.FromArgb(46, 204, 113))) g.FillPolygon(cb, new PointF[] { tip, c1, c2 });
             // base.OnPaint still raises the Paint event for any attached handlers after the custom
             // drawing.
             base.OnPaint(e);
