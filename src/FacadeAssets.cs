@@ -14,8 +14,7 @@ namespace DriverToolkitLite
         {
             try
             {
-                System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
-                string loc = asm.Location;
+                string loc = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // Location is empty for an assembly loaded from bytes, so extraction is skipped
                 // then.
                 if (!string.IsNullOrEmpty(loc) && File.Exists(loc))
